@@ -7,6 +7,10 @@ using System.Xml.Linq;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
+// Under Mono, test classes that first load iTextSharp on several threads at once
+// may fail with "Method has zero rva"; the program itself uses one thread.
+[assembly: Xunit.CollectionBehavior( DisableTestParallelization = true )]
+
 namespace PDFAnnotationList.Tests
 {
 	static class TestFiles
