@@ -51,7 +51,7 @@ namespace PDFAnnotationList
 		{
 			var nonRepliesAnnots = new List<Annotation>();
 			foreach ( AnnotationRelation treatedAnnot in annotations.Values ) {
-				if ( treatedAnnot.InReplyTo == null ) {
+				if ( treatedAnnot.InReplyTo == null || !annotations.ContainsKey( treatedAnnot.InReplyTo ) ) {
 					nonRepliesAnnots.Add( treatedAnnot.Annotation );
 				} else {
 					ObjectLabel replyToLabel = treatedAnnot.InReplyTo;

@@ -40,6 +40,21 @@ namespace PDFAnnotationList.Tests
 		}
 
 		[Fact]
+		public void ReplyWhoseParentIsNotListedOnItsPageStandsAlone()
+		{
+			PdfAnnotation note = null;
+			string pdf = WritePdf( writer => note = Add( writer, "Text", "Note", "D:20260101000000" ), writer => {
+				Add( writer, "Text", "Reply on the next page", "D:20260102000000", note );
+				var link = Add( writer, "Link", "Link", "D:20260101000000" );
+				Add( writer, "Text", "Reply to a link", "D:20260103000000", link );
+			} );
+
+			var read = PDFAnnotationReader.Read( pdf );
+			Assert.Equal( new[] { "Note", "Reply on the next page", "Reply to a link" }, read.Select( a => a.Contents ) );
+			Assert.All( read, a => Assert.Empty( a.Children ) );
+		}
+
+		[Fact]
 		public void AnnotationWithoutAuthorOrDatesReadsEmpty()
 		{
 			string pdf = WritePdf( writer => {
