@@ -109,11 +109,11 @@ namespace PDFAnnotationList
 		class ObjectLabel
 		{
 			public int ObjectNumber { get; private set; }
-			public int GenerationNumbe { get; private set; }
+			public int GenerationNumber { get; private set; }
 			public ObjectLabel( int objectNumber, int generationNumber )
 			{
 				ObjectNumber = objectNumber;
-				GenerationNumbe = generationNumber;
+				GenerationNumber = generationNumber;
 			}
 		}
 
@@ -121,12 +121,12 @@ namespace PDFAnnotationList
 		{
 			public bool Equals( ObjectLabel a, ObjectLabel b )
 			{
-				return a.ObjectNumber == b.ObjectNumber && a.GenerationNumbe == b.GenerationNumbe;
+				return a.ObjectNumber == b.ObjectNumber && a.GenerationNumber == b.GenerationNumber;
 			}
 
 			public int GetHashCode( ObjectLabel label )
 			{
-				return label.ObjectNumber ^ label.GenerationNumbe;
+				return label.ObjectNumber ^ label.GenerationNumber;
 			}
 		}
 
