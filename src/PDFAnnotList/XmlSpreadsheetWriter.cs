@@ -52,18 +52,18 @@ xmlns:ss=""urn:schemas-microsoft-com:office:spreadsheet"">
 			sortedAnnot.Sort( (a, b) => a.ModifiedDate.CompareTo( b.ModifiedDate ) );
 			var annotRows = new StringBuilder();
 			foreach ( Annotation annot in sortedAnnot ) {
-				List<string> rowsBeingOneOtherReplies = GetAnnotChildrenRows( annot );
+				List<string> replyRows = GetAnnotChildrenRows( annot );
 				annotRows.AppendLine( @"<Row>" );
 				string row = GetNumberCell( annot.PageNumber ) + GetStringCell( annot.Author ) + GetDateTimeCell( annot.CreationDate ) + GetDateTimeCell( annot.ModifiedDate ) + GetStringCell( annot.Contents );
-				if (rowsBeingOneOtherReplies.Count > 0) {
-					row = row.Replace("ss:MergeDown=\"0\"", "ss:MergeDown=\"" + ( rowsBeingOneOtherReplies.Count - 1 ) + "\"" );
-					string firstReplyRow = rowsBeingOneOtherReplies[0];
+				if (replyRows.Count > 0) {
+					row = row.Replace("ss:MergeDown=\"0\"", "ss:MergeDown=\"" + ( replyRows.Count - 1 ) + "\"" );
+					string firstReplyRow = replyRows[0];
 					row += firstReplyRow.Substring( "<Row>".Length, firstReplyRow.Length - "<Row>".Length - "</Row>".Length );
 				}
 				annotRows.AppendLine( row );
 				annotRows.AppendLine( @"</Row>" );
-				for ( int ri = 1 ; ri < rowsBeingOneOtherReplies.Count; ri++ ) {
-					annotRows.AppendLine( rowsBeingOneOtherReplies[ri] );
+				for ( int ri = 1 ; ri < replyRows.Count; ri++ ) {
+					annotRows.AppendLine( replyRows[ri] );
 				}
 			}
 			return annotRows.ToString();
