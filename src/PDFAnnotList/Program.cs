@@ -22,8 +22,8 @@ namespace PDFAnnotationList
 				if ( string.IsNullOrEmpty( saveFilePath ) ) {
 					return;
 				}
-				var siw = new XmlSpreadsheetWriter();
-				siw.Write( saveFilePath, annots );
+				var writer = new XmlSpreadsheetWriter();
+				writer.Write( saveFilePath, annots );
 			} catch ( Exception e ) {
 				MessageBox.Show( e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error );
 			}
@@ -43,12 +43,12 @@ namespace PDFAnnotationList
 
 		static string ShowSaveFileDialog()
 		{
-			var ofd = new SaveFileDialog();
-			ofd.Filter = "XML Spreadsheet (*.xml)|*.xml";
-			ofd.Title = "Save";
-			ofd.RestoreDirectory = true;
-			if ( ofd.ShowDialog() == DialogResult.OK ) {
-				return ofd.FileName;
+			var sfd = new SaveFileDialog();
+			sfd.Filter = "XML Spreadsheet (*.xml)|*.xml";
+			sfd.Title = "Save";
+			sfd.RestoreDirectory = true;
+			if ( sfd.ShowDialog() == DialogResult.OK ) {
+				return sfd.FileName;
 			}
 			return "";
 		}
