@@ -54,8 +54,7 @@ namespace PDFAnnotationList
 				if ( treatedAnnot.InReplyTo == null || !annotations.ContainsKey( treatedAnnot.InReplyTo ) ) {
 					nonRepliesAnnots.Add( treatedAnnot.Annotation );
 				} else {
-					ObjectLabel replyToLabel = treatedAnnot.InReplyTo;
-					annotations[replyToLabel].Annotation.Children.Add( treatedAnnot.Annotation );
+					annotations[treatedAnnot.InReplyTo].Annotation.Children.Add( treatedAnnot.Annotation );
 				}
 			}
 			return nonRepliesAnnots;
